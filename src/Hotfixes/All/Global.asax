@@ -1,0 +1,1 @@
+<%@ Application Language="C#" %><%-- Placeholder for the hotfix file given to every realm. --%>

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" %><%-- Placeholder for the hotfix file given to realm NorsaNo0 alone. --%>
