@@ -4,13 +4,15 @@ using System.Windows.Forms;
 namespace EvroFen
 {
     /// <summary>
-    /// Main window. The single button installs the hotfix when no backup exists and reverts from
-    /// the backup otherwise.
+    /// Main window. The first button installs the hotfix when no backup exists and reverts from
+    /// the backup otherwise; the others check for customizations and extract the hotfix files.
     /// </summary>
     public class Start : Form
     {
         private System.ComponentModel.IContainer components = null;
         private Button HotfixButton;
+        private Button CustomOnlyButton;
+        private Button ExtractButton;
         private Label HfInstrcLabel;
 
         /// <summary>
@@ -144,6 +146,8 @@ namespace EvroFen
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Start));
             this.HotfixButton = new Button();
+            this.CustomOnlyButton = new Button();
+            this.ExtractButton = new Button();
             this.HfInstrcLabel = new Label();
             this.SuspendLayout();
             // 
@@ -156,6 +160,28 @@ namespace EvroFen
             this.HotfixButton.TabIndex = 1;
             this.HotfixButton.UseVisualStyleBackColor = false;
             this.HotfixButton.Click += new EventHandler(this.HotfixBtn);
+            // 
+            // CustomOnlyButton
+            // 
+            this.CustomOnlyButton.BackColor = System.Drawing.Color.FromArgb(255, 123, 0);
+            this.CustomOnlyButton.Location = new System.Drawing.Point(536, 126);
+            this.CustomOnlyButton.Name = "CustomOnlyButton";
+            this.CustomOnlyButton.Size = new System.Drawing.Size(102, 43);
+            this.CustomOnlyButton.TabIndex = 4;
+            this.CustomOnlyButton.Text = "Check Customizations";
+            this.CustomOnlyButton.UseVisualStyleBackColor = false;
+            this.CustomOnlyButton.Click += new EventHandler(this.CustomOnlyBtn);
+            // 
+            // ExtractButton
+            // 
+            this.ExtractButton.BackColor = System.Drawing.Color.FromArgb(255, 123, 0);
+            this.ExtractButton.Location = new System.Drawing.Point(536, 175);
+            this.ExtractButton.Name = "ExtractButton";
+            this.ExtractButton.Size = new System.Drawing.Size(102, 43);
+            this.ExtractButton.TabIndex = 5;
+            this.ExtractButton.Text = "Extract Files";
+            this.ExtractButton.UseVisualStyleBackColor = false;
+            this.ExtractButton.Click += new EventHandler(this.ExtractBtn);
             // 
             // HfInstrcLabel
             // 
@@ -176,6 +202,8 @@ namespace EvroFen
             this.ClientSize = new System.Drawing.Size(700, 230);
             this.Controls.Add(this.HfInstrcLabel);
             this.Controls.Add(this.HotfixButton);
+            this.Controls.Add(this.CustomOnlyButton);
+            this.Controls.Add(this.ExtractButton);
             this.DoubleBuffered = true;
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));

@@ -8,7 +8,7 @@ namespace EvroFen.Tests
     public class StartTests
     {
         [Fact]
-        public void StartOpensWithItsLabelIconAndButton()
+        public void StartOpensWithItsLabelIconAndButtons()
         {
             var resources = new ComponentResourceManager(typeof(Start));
             using (var start = new Start())
@@ -19,6 +19,8 @@ namespace EvroFen.Tests
                 Assert.NotNull(resources.GetObject("$this.Icon"));
                 Assert.NotNull(start.BackgroundImage);
                 Assert.Contains(start.Controls.OfType<Button>(), b => b.Text == "Install Hotfix");
+                Assert.Contains(start.Controls.OfType<Button>(), b => b.Text == "Check Customizations");
+                Assert.Contains(start.Controls.OfType<Button>(), b => b.Text == "Extract Files");
             }
         }
     }
