@@ -22,8 +22,14 @@ namespace EvroFen
 
             var realmPathList = FileManager.ListAllRealmPaths(true);
 
+            //Exit if customizations were found and not overridden
+            CustomAppliance(customOverride, realmPathList);
+
             //2.a Backup files
             FileManager.Backup(realmPathList, true);
+
+            //2.b Apply the hotfix files to the realms and the API service
+            FileManager.ApplyResources(realmPathList);
 
             // Update Appsettings
             ConfigManager.UpdateAppsettings(realmPathList);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Windows.Forms;
 using Xunit;
 
 // The tests share Console.Out, the static log and the static FileManager state.
@@ -29,6 +30,19 @@ namespace EvroFen.Tests
         {
             Assert.Equal(1, Run(out string output, "-uninstall"));
             Assert.Contains("There is no backup files to revert to at " + FileManager.BACKUP_PATH, output);
+        }
+
+        [Fact]
+        public void InstallOffAnApplianceStopsAtTheCustomizationCheck()
+        {
+            var logPath = Path.Combine(Application.StartupPath, "HotfixLog.txt");
+            var logged = File.Exists(logPath) ? File.ReadAllText(logPath).Length : 0;
+
+            Assert.Equal(1, Run(out string output, "-install"));
+            Assert.Contains("This is not a NorsaNo IdP appliance. Could not find IdP version file.", output);
+            var log = File.ReadAllText(logPath).Substring(logged);
+            Assert.Contains("This appliance's .NET Framework Version: 4.8", log);
+            Assert.DoesNotContain("Starting to backup", log);
         }
 
         private static int Run(out string output, params string[] args)
