@@ -222,6 +222,7 @@ namespace EvroFen
 
             System.Threading.Tasks.Task.Factory.ContinueWhenAll(taskQueue.ToArray(), (tasks) =>
             {
+                System.Threading.Tasks.Task.WaitAll(tasks);
                 Logging.Log("Backup of hotfix files complete.");
             }).Wait();
 
@@ -249,6 +250,7 @@ namespace EvroFen
 
             System.Threading.Tasks.Task.Factory.ContinueWhenAll(taskQueue.ToArray(), (tasks) =>
             {
+                System.Threading.Tasks.Task.WaitAll(tasks);
                 Logging.Log("Uninstallation complete. All backup files are restored.");
 
                 // Delete the backup folder
@@ -291,6 +293,7 @@ namespace EvroFen
 
             System.Threading.Tasks.Task.Factory.ContinueWhenAll(taskQueue.ToArray(), (tasks) =>
             {
+                System.Threading.Tasks.Task.WaitAll(tasks);
                 Logging.Log("All Hotfix files have been applied. Restarting SA file services.");
                 Services.StartServices();
             }).Wait();
