@@ -94,7 +94,15 @@ namespace EvroFen
             WaitPopup popUp = new WaitPopup("The Customization Check is currently running...");
             popUp.Show();
             popUp.Refresh();
-            CustomizationChecker.CheckCustomization(FileManager.GetIdpVer(false), FileManager.ListAllRealmPaths(false));
+            try
+            {
+                CustomizationChecker.CheckCustomization(FileManager.GetIdpVer(false), FileManager.ListAllRealmPaths(false));
+            }
+            catch
+            {
+                popUp.Dispose();
+                throw;
+            }
             popUp.Hide();
 
             // The outcome is read from the static CustomizationChecker.custom flag set by the
