@@ -49,19 +49,13 @@ namespace EvroFen
                 // usage and exits with 1.
                 if (consoleProgram.options == null)
                 {
-                    System.Console.Out.WriteLine("Usage requires one of the 2 arguments to be presented--\n" +
-                        "Flags:\n" +
-                        "  -install  -uninstall  -override   ? -h \t\t\tdisplay this help content\n\n" +
-                        "Example:\n  NorsaNoHF200106_004.exe -uninstall\n");
+                    System.Console.Out.WriteLine(ConsoleInstaller.Options.Usage);
                 }
                 else if (!string.IsNullOrWhiteSpace(consoleProgram.options.error))
                 {
                     System.Console.Out.WriteLine("Error parsing command line: " +
                         consoleProgram.options.error + "\n");
-                    System.Console.Out.WriteLine("Usage requires one of the 2 arguments to be presented--\n" +
-                        "Flags:\n" +
-                        "  -install  -uninstall  -override   ? -h \t\t\tdisplay this help content\n\n" +
-                        "Example:\n  NorsaNoHF200106_004.exe -uninstall\n");
+                    System.Console.Out.WriteLine(ConsoleInstaller.Options.Usage);
                     result = 1;
                 }
                 else
