@@ -57,7 +57,7 @@ namespace EvroFen
             Queue<Task> taskQueue = new Queue<Task>();
             for (int i = 0; i < realmPaths.Count; i++)
             {
-                string strRealmName = realmPaths[i].ToString();
+                string strRealmName = realmPaths[i];
 
                 Task t = new Task(() => UpdatePath(strRealmName));
                 taskQueue.Enqueue(t);

@@ -53,17 +53,17 @@ namespace EvroFen
                 int i;
                 for (i = 0; i < args.Length; )
                 {
-                    if (string.Equals("-install", args[i].ToString()))
+                    if (string.Equals("-install", args[i]))
                     {
                         options.install = true;
                         i++;
                     }
-                    else if (string.Equals("-uninstall", args[i].ToString()))
+                    else if (string.Equals("-uninstall", args[i]))
                     {
                         options.uninstall = true;
                         i++;
                     }
-                    else if (string.Equals("-override", args[i].ToString()))
+                    else if (string.Equals("-override", args[i]))
                     {
                         options.customOverride = true;
                         i++;

@@ -22,7 +22,7 @@ namespace EvroFen
                 Queue<Task> taskQueue = new Queue<Task>();
                 for (int i = 0; i < realmPaths.Count; i++)
                 {
-                    string strRealmName = realmPaths[i].ToString().Replace(FileManager.APPLIANCE_PATH, "");
+                    string strRealmName = realmPaths[i].Replace(FileManager.APPLIANCE_PATH, "");
                     string updateSource = strRealmName.ToLower().Contains("norsano0") ? "NorsaNo0" : "NorsaNo1-x";
 
                     Task t = new Task(() => CheckSingleRealmCustomization(xmlDoc, applianceVersion, updateSource, strRealmName));

@@ -172,7 +172,7 @@ namespace EvroFen
                 return new List<string>();
             }
 
-            var realmPaths = Directory.GetDirectories((APPLIANCE_PATH))
+            var realmPaths = Directory.GetDirectories(APPLIANCE_PATH)
                 .Where(f => f.ToLower().Replace(APPLIANCE_PATH.ToLower(), "").Contains("norsano")).ToList();
 
             if (addTemplate && Directory.Exists(Path.Combine(APPLIANCE_PATH, "Template")))
@@ -214,7 +214,7 @@ namespace EvroFen
 
             for (int i = 0; i < realmPaths.Count; i++)
             {
-                string strRealmName = realmPaths[i].ToString().Replace(APPLIANCE_PATH, "");
+                string strRealmName = realmPaths[i].Replace(APPLIANCE_PATH, "");
                 System.Threading.Tasks.Task t = new System.Threading.Tasks.Task(() => BackupRealm(strRealmName, hotfixUpdateFiles));
                 taskQueue.Enqueue(t);
                 t.Start();
@@ -285,7 +285,7 @@ namespace EvroFen
 
             for (int i = 0; i < realmPaths.Count; i++)
             {
-                string strRealmName = realmPaths[i].ToString().Replace(APPLIANCE_PATH, "");
+                string strRealmName = realmPaths[i].Replace(APPLIANCE_PATH, "");
                 System.Threading.Tasks.Task t = new System.Threading.Tasks.Task(() => ApplyResourcesToRealm(strRealmName, hotfixUpdateFiles));
                 taskQueue.Enqueue(t);
                 t.Start();
@@ -363,7 +363,7 @@ namespace EvroFen
             var filePaths = GetFiles(backupFolderPath);
             foreach (var path in filePaths)
             {
-                File.Copy(path, Path.Combine(FileManager.APPLIANCE_PATH, path.Replace(FileManager.BACKUP_PATH + @"\", "")), true);
+                File.Copy(path, Path.Combine(APPLIANCE_PATH, path.Replace(BACKUP_PATH + @"\", "")), true);
             }
         }
 
@@ -460,7 +460,7 @@ namespace EvroFen
             {
                 foreach (XmlNode node in xmlDoc.SelectNodes($@"/data/version[@build='{appVersion}']/{source}/file[translate(@name, 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz')='{file.ToLower()}']"))
                 {
-                    retValue += ("," + node.Attributes["sha1"].Value.ToString());
+                    retValue += ("," + node.Attributes["sha1"].Value);
                 }
             }
             else
