@@ -57,9 +57,9 @@ namespace EvroFen
             Queue<Task> taskQueue = new Queue<Task>();
             for (int i = 0; i < realmPaths.Count; i++)
             {
-                string strRealmName = realmPaths[i];
+                string realmPath = realmPaths[i];
 
-                Task t = new Task(() => UpdatePath(strRealmName));
+                Task t = new Task(() => UpdatePath(realmPath));
                 taskQueue.Enqueue(t);
                 t.Start();
             }

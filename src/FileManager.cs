@@ -45,21 +45,21 @@ namespace EvroFen
 
                 _hotfixVersion = new string[2];
 
-                var t = new Version(System.Windows.Forms.Application.ProductVersion);
-                if (t.Major > 9)
+                var productVersion = new Version(System.Windows.Forms.Application.ProductVersion);
+                if (productVersion.Major > 9)
                 {
                     // v19.07 + build number, i.e. 19.07.05
-                    _hotfixVersion[0] = $"{t.Major}.{t.Minor.ToString("D2")}";
-                    if (t.Build != 0)
-                        _hotfixVersion[0] += $".{t.Build.ToString("D2")}";
+                    _hotfixVersion[0] = $"{productVersion.Major}.{productVersion.Minor.ToString("D2")}";
+                    if (productVersion.Build != 0)
+                        _hotfixVersion[0] += $".{productVersion.Build.ToString("D2")}";
                 }
                 else
                 {
                     // v9.11.800.8, this is an older style version of hotfix
-                    _hotfixVersion[0] = $"{t.Major}.{t.Minor}.{t.Build}";
+                    _hotfixVersion[0] = $"{productVersion.Major}.{productVersion.Minor}.{productVersion.Build}";
                 }
                 
-                _hotfixVersion[1] = $"{t.Revision}";
+                _hotfixVersion[1] = $"{productVersion.Revision}";
 
                 return _hotfixVersion;
             }

@@ -63,11 +63,11 @@ namespace EvroFen
             return DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss") + ": " + message + " " + Environment.NewLine;
         }
 
-        public static void LogCustomization(List<string> customizedRealms, string realm)
+        public static void LogCustomization(List<string> customizedFiles, string realm)
         {
             // Add throws if the same realm is logged twice before WriteCustomizationLog clears the
             // dictionary.
-            CustomizationLogs.Add(realm, customizedRealms);
+            CustomizationLogs.Add(realm, customizedFiles);
         }
 
         /// <summary>
