@@ -109,8 +109,8 @@ namespace EvroFen
             // check above.
             if (CustomizationChecker.custom)
             {                 
-                MessageBox.Show(string.Format("{0} the appliance. Refer to the Customization log to see which realms and files are custom. Contact NorsaNo support for assistance.",
-                    "Conflicting customizations have been made on"), "Customizations Found", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show("Conflicting customizations have been made on the appliance. Refer to the Customization log to see which realms and files are custom. Contact NorsaNo support for assistance.",
+                    "Customizations Found", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             else
             {
