@@ -13,7 +13,7 @@ namespace EvroFen
         /// </summary>
         public void Install(bool customOverride = false)
         {
-            //1. Check the current version of .NET Framework
+            // Check the current version of .NET Framework
             Get45PlusFromRegistry();
 
             //Exit if the hotfix has already been run
@@ -25,10 +25,10 @@ namespace EvroFen
             //Exit if customizations were found and not overridden
             CustomAppliance(customOverride, realmPathList);
 
-            //2.a Backup files
+            // Backup files
             FileManager.Backup(realmPathList, true);
 
-            //2.b Apply the hotfix files to the realms and the API service
+            // Apply the hotfix files to the realms and the API service
             FileManager.ApplyResources(realmPathList);
 
             // Update Appsettings
