@@ -53,10 +53,9 @@ namespace EvroFen
 
         private static void CheckSingleRealmCustomization(XmlDocument xmlDoc, string version, string source, string realm)
         {
-            var files = new List<string>();
             var fileManager = new FileManager(xmlDoc, version, source, realm);
 
-            files = FileManager.GetRealmFilesRelatedToHotfix(realm);
+            var files = FileManager.GetRealmFilesRelatedToHotfix(realm);
             try
             {
                 foreach (var file in files)
