@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 
 namespace EvroFen
 {
@@ -205,7 +206,7 @@ namespace EvroFen
                     Path.Combine(backupFilePath, resourcePath.Substring(indexOfSlash + 1)));
             }
 
-            var taskQueue = new Queue<System.Threading.Tasks.Task>();
+            var taskQueue = new Queue<Task>();
             var hotfixUpdateFiles = assembly.GetManifestResourceNames()
                                             .Where(n => Regex.IsMatch(n, PATTERN)).ToList();
 
@@ -215,14 +216,14 @@ namespace EvroFen
             for (int i = 0; i < realmPaths.Count; i++)
             {
                 string strRealmName = realmPaths[i].Replace(APPLIANCE_PATH, "");
-                System.Threading.Tasks.Task t = new System.Threading.Tasks.Task(() => BackupRealm(strRealmName, hotfixUpdateFiles));
+                Task t = new Task(() => BackupRealm(strRealmName, hotfixUpdateFiles));
                 taskQueue.Enqueue(t);
                 t.Start();
             }
 
-            System.Threading.Tasks.Task.Factory.ContinueWhenAll(taskQueue.ToArray(), (tasks) =>
+            Task.Factory.ContinueWhenAll(taskQueue.ToArray(), (tasks) =>
             {
-                System.Threading.Tasks.Task.WaitAll(tasks);
+                Task.WaitAll(tasks);
                 Logging.Log("Backup of hotfix files complete.");
             }).Wait();
 
@@ -239,18 +240,18 @@ namespace EvroFen
 
             Logging.Log("Starting to Uninstall the hotfix...");
 
-            var taskQueue = new Queue<System.Threading.Tasks.Task>();
+            var taskQueue = new Queue<Task>();
             for (int i = 0; i < backupFolder.Length; i++)
             {
                 string strFilePath = backupFolder[i];
-                System.Threading.Tasks.Task t = new System.Threading.Tasks.Task(() => RevertFileWithBackup(strFilePath));
+                Task t = new Task(() => RevertFileWithBackup(strFilePath));
                 taskQueue.Enqueue(t);
                 t.Start();
             }
 
-            System.Threading.Tasks.Task.Factory.ContinueWhenAll(taskQueue.ToArray(), (tasks) =>
+            Task.Factory.ContinueWhenAll(taskQueue.ToArray(), (tasks) =>
             {
-                System.Threading.Tasks.Task.WaitAll(tasks);
+                Task.WaitAll(tasks);
                 Logging.Log("Uninstallation complete. All backup files are restored.");
 
                 // Delete the backup folder
@@ -279,21 +280,21 @@ namespace EvroFen
                 WriteResource(resourcePath, Path.Combine(APPLIANCE_PATH, resourcePath.Replace(@"Hotfixes\", "")));
 
             Logging.Log("Starting to apply Realm Hotfix files...");
-            var taskQueue = new Queue<System.Threading.Tasks.Task>();
+            var taskQueue = new Queue<Task>();
             var hotfixUpdateFiles = assembly.GetManifestResourceNames()
                                            .Where(n => Regex.IsMatch(n, PATTERN));
 
             for (int i = 0; i < realmPaths.Count; i++)
             {
                 string strRealmName = realmPaths[i].Replace(APPLIANCE_PATH, "");
-                System.Threading.Tasks.Task t = new System.Threading.Tasks.Task(() => ApplyResourcesToRealm(strRealmName, hotfixUpdateFiles));
+                Task t = new Task(() => ApplyResourcesToRealm(strRealmName, hotfixUpdateFiles));
                 taskQueue.Enqueue(t);
                 t.Start();
             }
 
-            System.Threading.Tasks.Task.Factory.ContinueWhenAll(taskQueue.ToArray(), (tasks) =>
+            Task.Factory.ContinueWhenAll(taskQueue.ToArray(), (tasks) =>
             {
-                System.Threading.Tasks.Task.WaitAll(tasks);
+                Task.WaitAll(tasks);
                 Logging.Log("All Hotfix files have been applied. Restarting SA file services.");
                 Services.StartServices();
             }).Wait();
@@ -321,7 +322,7 @@ namespace EvroFen
         {
             using (Stream resource = assembly.GetManifestResourceStream(pathToStream))
             {
-                using (FileStream file = new FileStream(pathToWrite, FileMode.Create, System.IO.FileAccess.Write))
+                using (FileStream file = new FileStream(pathToWrite, FileMode.Create, FileAccess.Write))
                 {
                     resource.CopyTo(file);
                 }
