@@ -1,8 +1,4 @@
 using System;
-using System.Linq;
-using System.Security.AccessControl;
-using System.Security.Cryptography;
-using System.Security.Principal;
 
 namespace EvroFen
 {
